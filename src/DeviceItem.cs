@@ -11,6 +11,7 @@ using IXVEVO.Vision.Models.CDX;
 using IXVEVO.Vision.Models.DNA;
 using IXVEVO.Vision.Utils.Logging;
 using Newtonsoft.Json;
+using Formatting = IXVEVO.Vision.HW.SetupDI.Formatting;
 
 namespace IXVEVO.Vision.HW.Devices
 {
@@ -166,6 +167,7 @@ namespace IXVEVO.Vision.HW.Devices
             LogOut.EventSender.Notify += OnNotify;
             LogOut.EventSender.Error += OnError;
             LogOut.EventSender.Warning += OnWarning;
+            LogOut.EventSender.PercentageUpdate += OnPercentageUpdate;
 
             logEventSndr = new LoggerEventSvc();
             ResultItem = new LogItem();
@@ -174,6 +176,7 @@ namespace IXVEVO.Vision.HW.Devices
             CurrentController.LogEventSender.Notify += OnNotify;
             CurrentController.LogEventSender.Error += OnError;
             CurrentController.LogEventSender.Warning += OnWarning;
+            CurrentController.LogEventSender.PercentageUpdate += OnPercentageUpdate;
 
             DeviceProperties = new ItemProperties();
             Clear();
@@ -1614,6 +1617,7 @@ namespace IXVEVO.Vision.HW.Devices
                         PropertyItem newItem = new PropertyItem();
                         newItem.Name = prop.Name;
                         newItem.Type = prop.Type;
+                        newItem.IsArray = prop.IsArray;
                         if (prop.IsArray)
                         {
                             newItem.ValueArray = prop.ValueArray.ToArray<string>();
@@ -1877,11 +1881,10 @@ namespace IXVEVO.Vision.HW.Devices
 
                     if (outcomeDC.CoreData.DeviceInfo != null && outcomeDC.CoreData.DeviceInfo.DevProperties != null && outcomeDC.CoreData.DeviceInfo.DevProperties.Properties != null && outcomeDC.CoreData.DeviceInfo.DevProperties.Properties.Count > 0)
                     {
-                        Type = outcomeDC.CoreData.DeviceInfo.Type;
                         // Local properties are dropped only once the service has returned a
                         // non-empty property list. An empty or failed reply leaves the existing
-                        // data in place.
-                        DeviceProperties.Clear();
+                        // data in place. Clear also resets every cached index.
+                        Clear();
                         foreach (DevProp prop in outcomeDC.CoreData.DeviceInfo.DevProperties.Properties)
                         {
                             if (prop.IsArray)
@@ -1910,6 +1913,7 @@ namespace IXVEVO.Vision.HW.Devices
                                 DeviceProperties.Add(new PropertyItem(prop.Name, prop.ValueArray[0], prop.Type, prop.IsArray));
                             }
                         }
+                        Type = outcomeDC.CoreData.DeviceInfo.Type;
                     }
                     else
                     {
@@ -2081,7 +2085,7 @@ namespace IXVEVO.Vision.HW.Devices
             bool found = false;
             while (!found && index < inComing.Count)
             {
-                if (inComing[index].Type == DeviceTypes.USBProp)
+                if ((inComing[index] as IDeviceItem)?.Type == DeviceTypes.USBProp)
                 {
                     foreach (string subDevice in subDeviceList)
                     {

@@ -16,7 +16,8 @@ public class DeviceList : IDeviceList, IEnumerable
     ///<summary>Initializes a new instance of the DeviceList object</summary>
     public DeviceList()
     {
-        // Every constructor starts from an empty list, so Count is zero until devices are added.
+        // This constructor starts from an empty list, so Count is zero until devices are added.
+        // The other two start from a copy of the list they are given.
         this.PrivateInit();
     }
 
@@ -24,12 +25,14 @@ public class DeviceList : IDeviceList, IEnumerable
     public DeviceList(IDeviceList inComing)
     {
         this.PrivateInit();
+        this.Copy(inComing);
     }
 
     ///<summary>Initializes a new instance of the DeviceList object</summary>
     public DeviceList(DeviceList inComing)
     {
         this.PrivateInit();
+        this.Copy(inComing);
     }
 
     /// <summary>
@@ -53,7 +56,13 @@ public class DeviceList : IDeviceList, IEnumerable
     public bool Copy(IDeviceList inComing)
     {
         bool ret_val = false;
-
+        // The entries are taken in order into a list of this object's own, so a later Add or
+        // Remove on either list leaves the other as it was. The devices themselves are shared.
+        if (inComing != null)
+        {
+            this.deviceArray = new List<IListDevice>(inComing.List);
+            ret_val = true;
+        }
         return ret_val;
     }
 
