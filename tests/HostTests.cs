@@ -205,8 +205,7 @@ namespace Devices.Tests
             string pipeName = "devices-tests-" + Guid.NewGuid().ToString("N");
             string pnpDeviceID = TestData.NewPnpDeviceID();
             TestData.PutDevice(pnpDeviceID);
-            string classGuid = "{" + Guid.NewGuid() + "}";
-            Registry.SetValue(TestData.ClassKey + classGuid, "Class", "Media");
+            Registry.SetValue(TestData.ClassKey + "{4d36e96c-e325-11ce-bfc1-08002be10318}", "Class", "Media");
             using FusionService service = new FusionService(pipeName);
             service.RegisterTasks(pnpDeviceID, "Speaker test", "Microphone test");
             DeviceItem item = TestData.NewItem(pnpDeviceID);
@@ -226,7 +225,7 @@ namespace Devices.Tests
             Assert.Equal(new[] { "Speaker test", "Microphone test" }, item.GetDeviceTaskList(true));
             Assert.Equal("Speakers", item.GetDeviceInstanceIDPathRegistryValueWFusion("DeviceDesc"));
             Assert.Equal(InformationalMessage.NotFound, item.GetDeviceInstanceIDPathPropertyItemFromRegistryWFusion("Mfg").Value);
-            Assert.Equal("Media", item.CurrentController.GetClassRegistryValueWFusion(classGuid, "Class"));
+            Assert.Equal("Media", item.GetClassRegistryValueWFusion("Class"));
             Assert.Empty(item.GetDeviceTaskList(false));
 
             ((ControllerProvider)item.CurrentController).PipeName = pipeName + "-none";
