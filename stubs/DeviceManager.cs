@@ -9,10 +9,9 @@ namespace Stubs.SetupApi
     {
         private static readonly ConcurrentDictionary<string, bool> EnabledStates = new ConcurrentDictionary<string, bool>(StringComparer.OrdinalIgnoreCase);
 
-        public static bool SetEnabled(string deviceInstanceID, bool enabled)
+        public static void SetEnabled(string deviceInstanceID, bool enabled)
         {
             EnabledStates[deviceInstanceID] = enabled;
-            return true;
         }
 
         public static bool IsEnabled(string deviceInstanceID)

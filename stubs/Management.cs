@@ -1,7 +1,6 @@
 // Stand-in for System.Management (WMI), which only runs on Windows. A host builds WMI objects,
 // sets their properties and Put()s them into an in-memory repository; ManagementObjectSearcher
 // answers "SELECT * FROM <class>" queries from it. Only the members the library calls are here.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using IXVEVO.Vision.HW.Devices;
 using IXVEVO.Vision.Models.CDX;

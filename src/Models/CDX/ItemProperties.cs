@@ -67,11 +67,7 @@ namespace IXVEVO.Vision.Models.CDX
         public string RelativePath { get; set; } = string.Empty;
         public string Server { get; set; } = string.Empty;
 
-        public PropertyItem this[int index]
-        {
-            get => PropertyList[index];
-            set => PropertyList[index] = value;
-        }
+        public PropertyItem this[int index] => PropertyList[index];
 
         public int Count => PropertyList.Count;
 
