@@ -876,8 +876,9 @@ namespace IXVEVO.Vision.HW.Devices
                         // goes back to unresolved and none points into the old collection.
                         Clear();
                         DeviceProperties = new ItemProperties(allTable[counter]);
-                        // The new collection brings its own DeviceID, so DUID is rebuilt from it.
-                        MakeDUID();
+                        // The new collection brings WMI's combined DeviceID, so it is split again
+                        // and DUID is rebuilt from the two parts.
+                        SplitOutDeviceAndInstanceIDsAndSetDUID();
                         complete = true;
                     }
                     counter++;

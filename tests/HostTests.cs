@@ -52,11 +52,18 @@ namespace Devices.Tests
             TestData.PutDevice(pnpDeviceID);
             TestData.PutDevice(TestData.NewPnpDeviceID());
             DeviceItem item = TestData.NewItem(pnpDeviceID.ToLower());
+            string deviceInstanceID = item.DeviceInstanceID;
+            DeviceList list = new DeviceList();
+            list.Add(item);
 
             Assert.True(item.ResetAndFillAllDeviceProperties());
             Assert.Equal("OK", item.Status);
             Assert.Equal("Speakers", item.Name);
             Assert.Equal(pnpDeviceID, item.PNPDeviceID);
+            Assert.Equal(TestData.DeviceID, item.DeviceID, ignoreCase: true);
+            Assert.Equal(deviceInstanceID, item.DeviceInstanceID, ignoreCase: true);
+            Assert.Equal(pnpDeviceID, item.DUID, ignoreCase: true);
+            Assert.Same(item, list.GetByDUID(pnpDeviceID));
 
             DeviceItem absent = TestData.NewItem(TestData.NewPnpDeviceID());
             Assert.False(absent.ResetAndFillAllDeviceProperties());
