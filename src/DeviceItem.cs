@@ -208,8 +208,9 @@ namespace IXVEVO.Vision.HW.Devices
             firmwarePackageVersion_index = -1;
             firmwareUpdateAvailable_index = -1;
             // After the reset, FirmwareUpdateAvailable is stored as the text of false rather than
-            // left missing.
-            FirmwareUpdateAvailable = false.ToString();
+            // left missing. It is stored by name so that no cached index points into a list that a
+            // fill swaps in afterwards.
+            SetProperty(DeviceTags.FirmwareAvailable, false.ToString(), CIMTags.StringType);
             classGuid_index = -1;
             model_index = -1;
             manufacturer_index = -1;

@@ -42,7 +42,12 @@ namespace Devices.Tests
                 Assert.Equal("Logitech", item.Manufacturer);
                 Assert.Equal(0u, item.GetProperty("ConfigManagerErrorCode"));
                 Assert.Equal(InformationalMessage.NotFound, item.CompatibleIDs.Single());
+                Assert.Equal(string.Empty, item.FirmwareUpdateAvailable);
+                item.FirmwareUpdateAvailable = "True";
+                Assert.Equal("True", item.FirmwareUpdateAvailable);
+                Assert.Equal("USB Audio Device", item.Caption);
             }
+            Assert.Equal(false.ToString(), TestData.NewItem().FirmwareUpdateAvailable);
         }
 
         [Fact]
