@@ -230,6 +230,8 @@ public class ActionInterface
                     if (notify_data.Length > 0)
                     {
                         sendDevice = notify_data[0];
+                        // A notification that is sent is logged at debug severity, not as an error.
+                        ret_val.Severity = LogSeverity.Debug;
                         if (notify_data.Length > 0)
                         {
                             sendDevice = notify_data[0];

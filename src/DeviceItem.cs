@@ -360,7 +360,8 @@ namespace IXVEVO.Vision.HW.Devices
 
         public IntPtr DevHandle
         {
-            get => new((long)GetPropertyByIndex(deviceHandle_index));
+            // A handle that was never set reads as IntPtr.Zero.
+            get => GetPropertyByIndex(deviceHandle_index) is long handle ? new(handle) : IntPtr.Zero;
             // The handle is stored as the text of its Int64 value with the IntPtr type tag.
             set => deviceHandle_index = SetPropertyByIndex(deviceHandle_index, DeviceTags.DevHandle, value.ToInt64(), DeviceTags.IntPtrType);
         }
@@ -833,6 +834,8 @@ namespace IXVEVO.Vision.HW.Devices
             if (inComingManagementObj != null)
             {
                 LogOut.Dbg1(0, DeviceText.DevicePropertiesSubEventDCIM);
+                // Clear resets every cached index, so a refill finds no index into the old collection.
+                Clear();
                 DeviceProperties = new ItemProperties(inComingManagementObj);
                 FillMetaDataFromParseOfRawData();
                 LogOut.Dbg1(0, String.Format(DeviceText.FillCompleteXMessage, DeviceProperties.GetValueByName(DeviceTags.DUID)));
@@ -846,6 +849,8 @@ namespace IXVEVO.Vision.HW.Devices
             if (inComingIP != null)
             {
                 LogOut.Dbg1(0, DeviceText.DevicePropertiesSubEventIP);
+                // Clear resets every cached index, so a refill finds no index into the old collection.
+                Clear();
                 DeviceProperties = new ItemProperties(inComingIP);
                 FillMetaDataFromParseOfRawData();
                 LogOut.Dbg1(0, String.Format(DeviceText.FillCompleteXMessage, DeviceProperties.GetValueByName(DeviceTags.DUID)));
@@ -1911,8 +1916,8 @@ namespace IXVEVO.Vision.HW.Devices
                             else
                             {
                                 // A non-array property takes only the first element of its
-                                // ValueArray.
-                                DeviceProperties.Add(new PropertyItem(prop.Name, prop.ValueArray[0], prop.Type, prop.IsArray));
+                                // ValueArray, or an empty value when the list is empty.
+                                DeviceProperties.Add(new PropertyItem(prop.Name, prop.ValueArray.Count > 0 ? prop.ValueArray[0] : string.Empty, prop.Type, prop.IsArray));
                             }
                         }
                         Type = outcomeDC.CoreData.DeviceInfo.Type;

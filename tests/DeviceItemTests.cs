@@ -25,6 +25,9 @@ namespace Devices.Tests
 
             Assert.Equal(4711u, item.GetProperty(DeviceTags.DevInst));
             Assert.Equal(4711u, item.DevInst);
+            Assert.Equal(System.IntPtr.Zero, item.DevHandle);
+            item.DevHandle = new System.IntPtr(42);
+            Assert.Equal(new System.IntPtr(42), item.DevHandle);
             Assert.Equal(new[] { "a", "b" }, item.GetProperty("HardwareID"));
             Assert.Equal(new[] { "a", "b" }, item.HardwareIDs);
             Assert.Equal("K270", item.GetProperty("Model"));

@@ -48,6 +48,11 @@ namespace Devices.Tests
                 Assert.Equal("USB Audio Device", item.Caption);
             }
             Assert.Equal(false.ToString(), TestData.NewItem().FirmwareUpdateAvailable);
+
+            fromWmi.Status = "Stale";
+            fromWmi.ParseAndFillFromCIMData(entry);
+            Assert.Equal(pnpDeviceID, fromWmi.DUID);
+            Assert.Equal("OK", fromWmi.Status);
         }
 
         [Fact]
