@@ -290,8 +290,8 @@ namespace IXVEVO.Vision.HW.Devices
 
             LogOut.Normal(10, String.Format(DeviceText.ActionRunMessage, commandName));
 
-            ActionInterface interface1 = new ActionInterface();
-            LogItem logItem = interface1.RunAction(this, commandName, inComingData);
+            ActionInterface actionInterface = new ActionInterface();
+            LogItem logItem = actionInterface.RunAction(this, commandName, inComingData);
 
             // An unimplemented command keeps the previous ResultItem object but replaces its data
             // with an Unsupported ActionReturn.
@@ -315,7 +315,7 @@ namespace IXVEVO.Vision.HW.Devices
 
         public string Name
         {
-            get => (string)GetPropertyByIndex(name_index, DeviceTags.DeviceName); set => name_index = SetPropertyByIndex(name_index, DeviceTags.DeviceName, value);
+            get => GetPropertyByIndex(name_index, DeviceTags.DeviceName); set => name_index = SetPropertyByIndex(name_index, DeviceTags.DeviceName, value);
         }
 
         //What the class is in CIM_Base
@@ -326,20 +326,20 @@ namespace IXVEVO.Vision.HW.Devices
 
         public string DeviceID
         {
-            get => (string)GetPropertyByIndex(deviceID_index, DeviceTags.DeviceID);
+            get => GetPropertyByIndex(deviceID_index, DeviceTags.DeviceID);
             // DUID is rebuilt whenever either ID changes, but only once both are non-empty.
             set { deviceID_index = SetPropertyByIndex(deviceID_index, DeviceTags.DeviceID, value); MakeDUID(); }
         }
 
         public string DeviceInstanceID
         {
-            get => (string)GetPropertyByIndex(deviceInstanceID_index, DeviceTags.DeviceInstanceID);
+            get => GetPropertyByIndex(deviceInstanceID_index, DeviceTags.DeviceInstanceID);
             set { deviceInstanceID_index = SetPropertyByIndex(deviceInstanceID_index, DeviceTags.DeviceInstanceID, value); MakeDUID(); }
         }
 
         public string DeviceName
         {
-            get => (string)GetPropertyByIndex(deviceName_index, DeviceTags.DeviceDescription); set => deviceName_index = SetPropertyByIndex(deviceName_index, DeviceTags.DeviceDescription, value);
+            get => GetPropertyByIndex(deviceName_index, DeviceTags.DeviceDescription); set => deviceName_index = SetPropertyByIndex(deviceName_index, DeviceTags.DeviceDescription, value);
         }
 
         public UInt32 DevInst
@@ -374,47 +374,47 @@ namespace IXVEVO.Vision.HW.Devices
 
         public string PNPDeviceID
         {
-            get => (string)GetPropertyByIndex(pNPDeviceID_index, DeviceTags.PNPDeviceID); set => pNPDeviceID_index = SetPropertyByIndex(pNPDeviceID_index, DeviceTags.PNPDeviceID, value);
+            get => GetPropertyByIndex(pNPDeviceID_index, DeviceTags.PNPDeviceID); set => pNPDeviceID_index = SetPropertyByIndex(pNPDeviceID_index, DeviceTags.PNPDeviceID, value);
         }
 
         public string PNPClass
         {
-            get => (string)GetPropertyByIndex(pNPClass_index, DeviceTags.PNPClass); set => pNPClass_index = SetPropertyByIndex(pNPClass_index, DeviceTags.PNPClass, value);
+            get => GetPropertyByIndex(pNPClass_index, DeviceTags.PNPClass); set => pNPClass_index = SetPropertyByIndex(pNPClass_index, DeviceTags.PNPClass, value);
         }
 
         public string Type
         {
-            get => (string)GetPropertyByIndex(type_index, DeviceTags.Type); set => type_index = SetPropertyByIndex(type_index, DeviceTags.Type, value);
+            get => GetPropertyByIndex(type_index, DeviceTags.Type); set => type_index = SetPropertyByIndex(type_index, DeviceTags.Type, value);
         }
 
         public string SerialNumber
         {
-            get => (string)GetPropertyByIndex(serialNumber_index, DeviceTags.SerialNumber); set => serialNumber_index = SetPropertyByIndex(serialNumber_index, DeviceTags.SerialNumber, value);
+            get => GetPropertyByIndex(serialNumber_index, DeviceTags.SerialNumber); set => serialNumber_index = SetPropertyByIndex(serialNumber_index, DeviceTags.SerialNumber, value);
         }
 
         public string UsbPath
         {
-            get => (string)GetPropertyByIndex(usb_path_index, DeviceTags.HubPath); set => usb_path_index = SetPropertyByIndex(usb_path_index, DeviceTags.HubPath, value);
+            get => GetPropertyByIndex(usb_path_index, DeviceTags.HubPath); set => usb_path_index = SetPropertyByIndex(usb_path_index, DeviceTags.HubPath, value);
         }
 
         public string PortID
         {
-            get => (string)GetPropertyByIndex(portID_index, DeviceTags.PortId); set => portID_index = SetPropertyByIndex(portID_index, DeviceTags.PortId, value);
+            get => GetPropertyByIndex(portID_index, DeviceTags.PortId); set => portID_index = SetPropertyByIndex(portID_index, DeviceTags.PortId, value);
         }
 
         public string ConnectionPort
         {
-            get => (string)GetPropertyByIndex(connectionPort_index, DeviceTags.ConnectionPort); set => connectionPort_index = SetPropertyByIndex(connectionPort_index, DeviceTags.ConnectionPort, value);
+            get => GetPropertyByIndex(connectionPort_index, DeviceTags.ConnectionPort); set => connectionPort_index = SetPropertyByIndex(connectionPort_index, DeviceTags.ConnectionPort, value);
         }
 
         public string Status
         {
-            get => (string)GetPropertyByIndex(status_index, DeviceTags.Status); set => status_index = SetPropertyByIndex(status_index, DeviceTags.Status, value);
+            get => GetPropertyByIndex(status_index, DeviceTags.Status); set => status_index = SetPropertyByIndex(status_index, DeviceTags.Status, value);
         }
 
         public string ErrorDescription
         {
-            get => (string)GetPropertyByIndex(errorDescription_index, DeviceTags.ErrorDescription); set => errorDescription_index = SetPropertyByIndex(errorDescription_index, DeviceTags.ErrorDescription, value);
+            get => GetPropertyByIndex(errorDescription_index, DeviceTags.ErrorDescription); set => errorDescription_index = SetPropertyByIndex(errorDescription_index, DeviceTags.ErrorDescription, value);
         }
 
         public string[] ParentIDList
@@ -431,36 +431,36 @@ namespace IXVEVO.Vision.HW.Devices
 
         public string ParentHubIndex
         {
-            get => (string)GetPropertyByIndex(parentHubIndex_index, DeviceTags.ParentHubIndex); set => parentHubIndex_index = SetPropertyByIndex(parentHubIndex_index, DeviceTags.ParentHubIndex, value);
+            get => GetPropertyByIndex(parentHubIndex_index, DeviceTags.ParentHubIndex); set => parentHubIndex_index = SetPropertyByIndex(parentHubIndex_index, DeviceTags.ParentHubIndex, value);
         }
 
         public string SubItemOf
         {
-            get => (string)GetPropertyByIndex(subItemOf_index, DeviceTags.SubItemOf); set => subItemOf_index = SetPropertyByIndex(subItemOf_index, DeviceTags.SubItemOf, value);
+            get => GetPropertyByIndex(subItemOf_index, DeviceTags.SubItemOf); set => subItemOf_index = SetPropertyByIndex(subItemOf_index, DeviceTags.SubItemOf, value);
         }
 
         public string FirmwarePackageVersion
         {
-            get => (string)GetPropertyByIndex(firmwarePackageVersion_index, DeviceTags.FirmwareVersion); set => firmwarePackageVersion_index = SetPropertyByIndex(firmwarePackageVersion_index, DeviceTags.FirmwareVersion, value);
+            get => GetPropertyByIndex(firmwarePackageVersion_index, DeviceTags.FirmwareVersion); set => firmwarePackageVersion_index = SetPropertyByIndex(firmwarePackageVersion_index, DeviceTags.FirmwareVersion, value);
         }
         public string FirmwareUpdateAvailable
         {
-            get => (string)GetPropertyByIndex(firmwareUpdateAvailable_index, DeviceTags.FirmwareAvailable); set => firmwareUpdateAvailable_index = SetPropertyByIndex(firmwareUpdateAvailable_index, DeviceTags.FirmwareAvailable, value);
+            get => GetPropertyByIndex(firmwareUpdateAvailable_index, DeviceTags.FirmwareAvailable); set => firmwareUpdateAvailable_index = SetPropertyByIndex(firmwareUpdateAvailable_index, DeviceTags.FirmwareAvailable, value);
         }
 
         public string ClassGUID
         {
-            get => (string)GetPropertyByIndex(classGuid_index, DeviceTags.ClassGUID); set => classGuid_index = SetPropertyByIndex(classGuid_index, DeviceTags.ClassGUID, value);
+            get => GetPropertyByIndex(classGuid_index, DeviceTags.ClassGUID); set => classGuid_index = SetPropertyByIndex(classGuid_index, DeviceTags.ClassGUID, value);
         }
 
         public string Model
         {
-            get => (string)GetPropertyByIndex(model_index, DeviceTags.Model); set => model_index = SetPropertyByIndex(model_index, DeviceTags.Model, value);
+            get => GetPropertyByIndex(model_index, DeviceTags.Model); set => model_index = SetPropertyByIndex(model_index, DeviceTags.Model, value);
         }
 
         public string Manufacturer
         {
-            get => (string)GetPropertyByIndex(manufacturer_index, DeviceTags.Manufacturer); set => manufacturer_index = SetPropertyByIndex(manufacturer_index, DeviceTags.Manufacturer, value);
+            get => GetPropertyByIndex(manufacturer_index, DeviceTags.Manufacturer); set => manufacturer_index = SetPropertyByIndex(manufacturer_index, DeviceTags.Manufacturer, value);
         }
 
         public string[] CompatibleIDs
@@ -471,26 +471,26 @@ namespace IXVEVO.Vision.HW.Devices
 
         public string CreationClassName
         {
-            get => (string)GetPropertyByIndex(creationClassName_index, DeviceTags.CreationClassName); set => creationClassName_index = SetPropertyByIndex(creationClassName_index, DeviceTags.CreationClassName, value);
+            get => GetPropertyByIndex(creationClassName_index, DeviceTags.CreationClassName); set => creationClassName_index = SetPropertyByIndex(creationClassName_index, DeviceTags.CreationClassName, value);
         }
 
         public string Description
         {
-            get => (string)GetPropertyByIndex(description_index, DeviceTags.Description); set => description_index = SetPropertyByIndex(description_index, DeviceTags.Description, value);
+            get => GetPropertyByIndex(description_index, DeviceTags.Description); set => description_index = SetPropertyByIndex(description_index, DeviceTags.Description, value);
         }
 
         public string LocationInfo
         {
-            get => (string)GetPropertyByIndex(locationInfo_index, DeviceTags.LocationInformation); set => locationInfo_index = SetPropertyByIndex(locationInfo_index, DeviceTags.LocationInformation, value);
+            get => GetPropertyByIndex(locationInfo_index, DeviceTags.LocationInformation); set => locationInfo_index = SetPropertyByIndex(locationInfo_index, DeviceTags.LocationInformation, value);
         }
         public string Service
         {
-            get => (string)GetPropertyByIndex(service_index, DeviceTags.Service); set => service_index = SetPropertyByIndex(service_index, DeviceTags.Service, value);
+            get => GetPropertyByIndex(service_index, DeviceTags.Service); set => service_index = SetPropertyByIndex(service_index, DeviceTags.Service, value);
         }
 
         public string SystemCreationClassName
         {
-            get => (string)GetPropertyByIndex(systemCreationClassName_index, DeviceTags.SystemCreationClassName); set => systemCreationClassName_index = SetPropertyByIndex(systemCreationClassName_index, DeviceTags.SystemCreationClassName, value);
+            get => GetPropertyByIndex(systemCreationClassName_index, DeviceTags.SystemCreationClassName); set => systemCreationClassName_index = SetPropertyByIndex(systemCreationClassName_index, DeviceTags.SystemCreationClassName, value);
         }
 
         public string[] HardwareIDs
@@ -502,24 +502,24 @@ namespace IXVEVO.Vision.HW.Devices
         //Here it is made up of DeviceID + DeviceInstanceID
         public string DUID
         {
-            get => (string)GetPropertyByIndex(DUID_index, DeviceTags.DUID);
+            get => GetPropertyByIndex(DUID_index, DeviceTags.DUID);
             set => DUID_index = SetPropertyByIndex(DUID_index, DeviceTags.DUID, value);
         }
 
         public string Caption
         {
-            get => (string)GetPropertyByIndex(caption_index, DeviceTags.Caption); set => caption_index = SetPropertyByIndex(caption_index, DeviceTags.Caption, value);
+            get => GetPropertyByIndex(caption_index, DeviceTags.Caption); set => caption_index = SetPropertyByIndex(caption_index, DeviceTags.Caption, value);
         }
 
         public string DockDUID
         {
-            get => (string)GetPropertyByIndex(DockDUID_index, DeviceTags.DockDUID);
+            get => GetPropertyByIndex(DockDUID_index, DeviceTags.DockDUID);
             set => DockDUID_index = SetPropertyByIndex(DockDUID_index, DeviceTags.DockDUID, value);
         }
 
         public string ImageURL
         {
-            get => (string)GetPropertyByIndex(image_index, DeviceTags.Url);
+            get => GetPropertyByIndex(image_index, DeviceTags.Url);
             set => image_index = SetPropertyByIndex(image_index, DeviceTags.Url, value);
         }
 
@@ -578,7 +578,7 @@ namespace IXVEVO.Vision.HW.Devices
         {
             if (propertyName != null && propertyName != string.Empty)
             {
-                if (index == (Constants.Invalid))
+                if (index == Constants.Invalid)
                 {
                     SetProperty(propertyName, inComing.ToString(), valueType);
                     index = DeviceProperties.GetIndexByName(propertyName);
@@ -599,7 +599,7 @@ namespace IXVEVO.Vision.HW.Devices
         {
             if (propertyName != null && propertyName != string.Empty)
             {
-                if (index == (Constants.Invalid))
+                if (index == Constants.Invalid)
                 {
                     SetProperty(propertyName, inComing, CIMTags.StringType);
                     index = DeviceProperties.GetIndexByName(propertyName);
@@ -620,7 +620,7 @@ namespace IXVEVO.Vision.HW.Devices
         {
             if (propertyName != null && propertyName != string.Empty)
             {
-                if (index == (Constants.Invalid))
+                if (index == Constants.Invalid)
                 {
                     SetPropertyArray(propertyName, inComing);
                     index = DeviceProperties.GetIndexByName(propertyName);
@@ -933,9 +933,9 @@ namespace IXVEVO.Vision.HW.Devices
         {
             // The combined value is saved first because setting DeviceID below overwrites it.
             // DeviceInstanceID is extracted from the saved copy.
-            string temp = DeviceID;
-            DeviceInstanceID = Formatting.CollectDeviceInstanceID(temp);
-            DeviceID = Formatting.CollectOnlyDeviceID(temp);
+            string combinedID = DeviceID;
+            DeviceInstanceID = Formatting.CollectDeviceInstanceID(combinedID);
+            DeviceID = Formatting.CollectOnlyDeviceID(combinedID);
             // The setters above already rebuild DUID once both parts are non-empty. This call
             // makes sure DUID matches the final split pair.
             MakeDUID();
@@ -962,16 +962,16 @@ namespace IXVEVO.Vision.HW.Devices
                     Name = Caption;
                 }
 
-                if (DeviceProperties.GetIndexByName(DeviceTags.ClassGUID) == (Constants.Invalid))
+                if (DeviceProperties.GetIndexByName(DeviceTags.ClassGUID) == Constants.Invalid)
                 {
                     ClassGUID = GetDeviceInstanceIDPathPropertyItemFromRegistry(DeviceTags.ClassGUID).Value;
                 }
-                if (DeviceProperties.GetIndexByName(DeviceTags.CompatibleID) == (Constants.Invalid))
+                if (DeviceProperties.GetIndexByName(DeviceTags.CompatibleID) == Constants.Invalid)
                 {
                     CompatibleIDs = GetDeviceInstanceIDPathPropertyItemFromRegistry(DeviceTags.CompatibleID).ValueArray;
                 }
 
-                if (DeviceProperties.GetIndexByName(DeviceTags.Description) == (Constants.Invalid))
+                if (DeviceProperties.GetIndexByName(DeviceTags.Description) == Constants.Invalid)
                 {
                     tempPI = GetDeviceInstanceIDPathPropertyItemFromRegistry(DeviceTags.Description);
                     // Description falls back to FriendlyName when the registry has no Description
@@ -983,12 +983,12 @@ namespace IXVEVO.Vision.HW.Devices
                     DeviceProperties.Add(tempPI);
                 }
 
-                if (DeviceProperties.GetIndexByName(DeviceTags.HardwareID) == (Constants.Invalid))
+                if (DeviceProperties.GetIndexByName(DeviceTags.HardwareID) == Constants.Invalid)
                 {
                     HardwareIDs = GetDeviceInstanceIDPathPropertyItemFromRegistry(DeviceTags.HardwareID).ValueArray;
                 }
 
-                if (DeviceProperties.GetIndexByName(DeviceTags.Manufacturer) == (Constants.Invalid))
+                if (DeviceProperties.GetIndexByName(DeviceTags.Manufacturer) == Constants.Invalid)
                 {
                     // ClassInstaller32 is tried first and Manufacturer second. The result is
                     // stored in the collection without touching manufacturer_index.
@@ -1000,12 +1000,12 @@ namespace IXVEVO.Vision.HW.Devices
                     DeviceProperties.Add(tempPI);
                 }
 
-                if (DeviceProperties.GetIndexByName(DeviceTags.Service) == (Constants.Invalid))
+                if (DeviceProperties.GetIndexByName(DeviceTags.Service) == Constants.Invalid)
                 {
                     Service = GetDeviceInstanceIDPathPropertyItemFromRegistry(DeviceTags.Service).Value;
                 }
 
-                if (DeviceProperties.GetIndexByName(DeviceTags.DeviceDesc) == (Constants.Invalid))
+                if (DeviceProperties.GetIndexByName(DeviceTags.DeviceDesc) == Constants.Invalid)
                 {
                     DeviceProperties.Add(GetDeviceInstanceIDPathPropertyItemFromRegistry(DeviceTags.DeviceDesc));
                 }
@@ -1013,7 +1013,7 @@ namespace IXVEVO.Vision.HW.Devices
 
             // This step runs even without a usable Path. It needs a ClassGUID to be present and
             // PNPClass to be missing.
-            if (DeviceProperties.GetIndexByName(DeviceTags.ClassGUID) != (Constants.Invalid) && DeviceProperties.GetIndexByName(DeviceTags.PNPClass) == (Constants.Invalid))
+            if (DeviceProperties.GetIndexByName(DeviceTags.ClassGUID) != Constants.Invalid && DeviceProperties.GetIndexByName(DeviceTags.PNPClass) == Constants.Invalid)
             {
                 PNPClass = GetDeviceInstanceIDPathPropertyItemFromRegistry(DeviceTags.PNPClass).Value;
             }
@@ -1040,16 +1040,16 @@ namespace IXVEVO.Vision.HW.Devices
                     Name = Caption;
                 }
 
-                if (DeviceProperties.GetIndexByName(DeviceTags.ClassGUID) == (Constants.Invalid))
+                if (DeviceProperties.GetIndexByName(DeviceTags.ClassGUID) == Constants.Invalid)
                 {
                     ClassGUID = GetDeviceInstanceIDPathPropertyItemFromRegistryWFusion(DeviceTags.ClassGUID).Value;
                 }
-                if (DeviceProperties.GetIndexByName(DeviceTags.CompatibleID) == (Constants.Invalid))
+                if (DeviceProperties.GetIndexByName(DeviceTags.CompatibleID) == Constants.Invalid)
                 {
                     CompatibleIDs = GetDeviceInstanceIDPathPropertyItemFromRegistryWFusion(DeviceTags.CompatibleID).ValueArray;
                 }
 
-                if (DeviceProperties.GetIndexByName(DeviceTags.Description) == (Constants.Invalid))
+                if (DeviceProperties.GetIndexByName(DeviceTags.Description) == Constants.Invalid)
                 {
                     tempPI = GetDeviceInstanceIDPathPropertyItemFromRegistryWFusion(DeviceTags.Description);
                     if (tempPI.Value == InformationalMessage.NotFound)
@@ -1061,12 +1061,12 @@ namespace IXVEVO.Vision.HW.Devices
                     DeviceProperties.Add(tempPI);
                 }
 
-                if (DeviceProperties.GetIndexByName(DeviceTags.HardwareID) == (Constants.Invalid))
+                if (DeviceProperties.GetIndexByName(DeviceTags.HardwareID) == Constants.Invalid)
                 {
                     HardwareIDs = GetDeviceInstanceIDPathPropertyItemFromRegistryWFusion(DeviceTags.HardwareID).ValueArray;
                 }
 
-                if (DeviceProperties.GetIndexByName(DeviceTags.Manufacturer) == (Constants.Invalid))
+                if (DeviceProperties.GetIndexByName(DeviceTags.Manufacturer) == Constants.Invalid)
                 {
                     // These lookups use the plain registry calls rather than the helper-service
                     // ones.
@@ -1078,18 +1078,18 @@ namespace IXVEVO.Vision.HW.Devices
                     DeviceProperties.Add(tempPI);
                 }
 
-                if (DeviceProperties.GetIndexByName(DeviceTags.Service) == (Constants.Invalid))
+                if (DeviceProperties.GetIndexByName(DeviceTags.Service) == Constants.Invalid)
                 {
                     Service = GetDeviceInstanceIDPathPropertyItemFromRegistryWFusion(DeviceTags.Service).Value;
                 }
 
-                if (DeviceProperties.GetIndexByName(DeviceTags.DeviceDesc) == (Constants.Invalid))
+                if (DeviceProperties.GetIndexByName(DeviceTags.DeviceDesc) == Constants.Invalid)
                 {
                     DeviceProperties.Add(GetDeviceInstanceIDPathPropertyItemFromRegistryWFusion(DeviceTags.DeviceDesc));
                 }
             }
 
-            if (DeviceProperties.GetIndexByName(DeviceTags.ClassGUID) != (Constants.Invalid) && DeviceProperties.GetIndexByName(DeviceTags.PNPClass) == (Constants.Invalid))
+            if (DeviceProperties.GetIndexByName(DeviceTags.ClassGUID) != Constants.Invalid && DeviceProperties.GetIndexByName(DeviceTags.PNPClass) == Constants.Invalid)
             {
                 PNPClass = GetDeviceInstanceIDPathPropertyItemFromRegistryWFusion(DeviceTags.PNPClass).Value;
             }
@@ -1138,7 +1138,7 @@ namespace IXVEVO.Vision.HW.Devices
         public object GetProperty(string propName)
         {
             object outValue = string.Empty;
-            if (DeviceProperties.GetIndexByName(propName) != (Constants.Invalid))
+            if (DeviceProperties.GetIndexByName(propName) != Constants.Invalid)
             {
                 outValue = DeviceProperties.GetItemByName(propName).ReturnAsType();
             }
@@ -1152,7 +1152,7 @@ namespace IXVEVO.Vision.HW.Devices
         public void SetProperty(string propName, string inComingValueAsString, string cSharpType)
         {
             int index = DeviceProperties.GetIndexByName(propName);
-            if (index == (Constants.Invalid))
+            if (index == Constants.Invalid)
             {
                 PropertyItem newProperty = MakeFromNameAndValue(propName, inComingValueAsString);
                 newProperty.Type = cSharpType;
@@ -1168,7 +1168,7 @@ namespace IXVEVO.Vision.HW.Devices
         public void SetPropertyArray(string propName, string[] inComingValueAsString)
         {
             int index = DeviceProperties.GetIndexByName(propName);
-            if (index == (Constants.Invalid))
+            if (index == Constants.Invalid)
             {
                 DeviceProperties.Add(MakeFromNameAndSubTable(propName, inComingValueAsString));
             }
@@ -1219,7 +1219,7 @@ namespace IXVEVO.Vision.HW.Devices
                 while (opt < inComing.DeviceProperties.Count)
                 {
                     idx = DeviceProperties.GetIndexByName(inComing.DeviceProperties[opt].Name);
-                    if (idx == (Constants.Invalid))
+                    if (idx == Constants.Invalid)
                     {
                         DeviceProperties.Add(new PropertyItem(inComing.DeviceProperties[opt]));
                     }
@@ -1256,7 +1256,7 @@ namespace IXVEVO.Vision.HW.Devices
                 while (opt < inComing.Count)
                 {
                     idx = DeviceProperties.GetIndexByName(inComing[opt].Name);
-                    if (idx == (Constants.Invalid))
+                    if (idx == Constants.Invalid)
                     {
                         DeviceProperties.Add(new PropertyItem(inComing[opt]));
                     }
@@ -1563,9 +1563,7 @@ namespace IXVEVO.Vision.HW.Devices
 
         public System.Reflection.MethodInfo[] GetMethods()
         {
-            System.Reflection.MethodInfo[] outvalue;
-            outvalue = GetType().GetMethods(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance);
-            return outvalue;
+            return GetType().GetMethods(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance);
         }
 
         public DeviceDataModel ConvertToJsonModel()
@@ -1656,16 +1654,16 @@ namespace IXVEVO.Vision.HW.Devices
 
         public CDXDataContract ConvertToCDXModel()
         {
-            CDXDataContract cdcDc = new CDXDataContract();
-            cdcDc.CoreData = new CoreData();
-            cdcDc.CoreData.DeviceInfo = new DeviceInfo();
-            cdcDc.CoreData.DeviceInfo.DeviceID = DeviceID;
-            cdcDc.CoreData.DeviceInfo.DeviceInstanceID = DeviceInstanceID;
-            cdcDc.CoreData.DeviceInfo.DUID = DUID;
-            cdcDc.CoreData.DeviceInfo.Type = Type;
-            cdcDc.CoreData.DeviceInfo.Name = Name;
-            cdcDc.CoreData.DeviceInfo.DevProperties = new DevProperties();
-            cdcDc.CoreData.DeviceInfo.DevProperties.Properties = new List<DevProp>();
+            CDXDataContract cdxDC = new CDXDataContract();
+            cdxDC.CoreData = new CoreData();
+            cdxDC.CoreData.DeviceInfo = new DeviceInfo();
+            cdxDC.CoreData.DeviceInfo.DeviceID = DeviceID;
+            cdxDC.CoreData.DeviceInfo.DeviceInstanceID = DeviceInstanceID;
+            cdxDC.CoreData.DeviceInfo.DUID = DUID;
+            cdxDC.CoreData.DeviceInfo.Type = Type;
+            cdxDC.CoreData.DeviceInfo.Name = Name;
+            cdxDC.CoreData.DeviceInfo.DevProperties = new DevProperties();
+            cdxDC.CoreData.DeviceInfo.DevProperties.Properties = new List<DevProp>();
 
             // DockDUID and PortID are exported only when they hold non-blank text.
             if (DockDUID != null && DockDUID.Trim().Length > 0)
@@ -1674,7 +1672,7 @@ namespace IXVEVO.Vision.HW.Devices
                 temp.Name = DeviceTags.DockDUID;
                 temp.IsArray = false;
                 temp.ValueArray = new List<string> { DockDUID };
-                cdcDc.CoreData.DeviceInfo.DevProperties.Properties.Add(temp);
+                cdxDC.CoreData.DeviceInfo.DevProperties.Properties.Add(temp);
             }
 
             if (PortID != null && PortID.Trim().Length > 0)
@@ -1683,7 +1681,7 @@ namespace IXVEVO.Vision.HW.Devices
                 temp.Name = DeviceTags.PortId;
                 temp.IsArray = false;
                 temp.ValueArray = new List<string> { PortID };
-                cdcDc.CoreData.DeviceInfo.DevProperties.Properties.Add(temp);
+                cdxDC.CoreData.DeviceInfo.DevProperties.Properties.Add(temp);
             }
 
             foreach (PropertyItem tempProp in this.DeviceProperties.PropertyList)
@@ -1694,7 +1692,7 @@ namespace IXVEVO.Vision.HW.Devices
                 {
                     // Names are deduplicated case-insensitively. The DockDUID and PortId entries
                     // added above take priority over same-named stored properties.
-                    if (cdcDc.CoreData.DeviceInfo.DevProperties.Properties.FindIndex(delegate (DevProp prop) { return prop.Name.ToLower() == tempProp.Name.ToLower(); }) < 0)
+                    if (cdxDC.CoreData.DeviceInfo.DevProperties.Properties.FindIndex(delegate (DevProp prop) { return prop.Name.ToLower() == tempProp.Name.ToLower(); }) < 0)
                     {
                         DevProp temp = new DevProp();
                         temp.Name = tempProp.Name;
@@ -1709,11 +1707,11 @@ namespace IXVEVO.Vision.HW.Devices
                         {
                             temp.ValueArray.Add(tempProp.Value);
                         }
-                        cdcDc.CoreData.DeviceInfo.DevProperties.Properties.Add(temp);
+                        cdxDC.CoreData.DeviceInfo.DevProperties.Properties.Add(temp);
                     }
                 }
             }
-            return cdcDc;
+            return cdxDC;
         }
 
         public void HealthStatus()
@@ -1725,7 +1723,7 @@ namespace IXVEVO.Vision.HW.Devices
             string status = Status;
             // A status of unknown with an empty ConfigManagerErrorCode counts as unresponsive. It
             // is logged as a Warning with event 20 instead of Informational with event 2.
-            if (status.ToLower() == LoggerTags.Unknown && (string)DeviceProperties.GetValueByName(DeviceTags.ConfigManagerErrorCode) == "")
+            if (status.ToLower() == LoggerTags.Unknown && DeviceProperties.GetValueByName(DeviceTags.ConfigManagerErrorCode) == "")
             {
                 eventID = 20;
                 newLevel = LogSeverity.Warning;
@@ -1936,7 +1934,10 @@ namespace IXVEVO.Vision.HW.Devices
             }
             else
             {
-                if (forceDataCollection || (Status == string.Empty && status_index == (Constants.Invalid)))
+                // Falls back to a live lookup only when the caller forces it or when Status
+                // has never been read or set. Either way the current ResultItem is sent out
+                // afterwards.
+                if (forceDataCollection || (Status == string.Empty && status_index == Constants.Invalid))
                 {
                     UpdateDataFromCIMTable();
                     HealthStatus();
@@ -1955,9 +1956,6 @@ namespace IXVEVO.Vision.HW.Devices
                 try
                 {
                     CDXDataContract cdxDC = new CDXDataContract();
-                    // Falls back to a live lookup only when the caller forces it or when Status
-                    // has never been read or set. Either way the current ResultItem is sent out
-                    // afterwards.
                     cdxDC.CoreData = new CoreData();
                     cdxDC.CoreData.DeviceInfo = new DeviceInfo();
                     cdxDC.CoreData.TaskName = FusionTags.GetDiagnosticTaskList;
@@ -2008,13 +2006,13 @@ namespace IXVEVO.Vision.HW.Devices
             CIMProvider cimTables = new CIMProvider();
             int counter = Quantity.Zero;
             bool complete = false;
-            string updateDUID = (string)GetProperty(DeviceTags.PNPDeviceID);
-            IList<ManagementObject> updateTable = ((ICimProvider)cimTables).GetManagementObjectDataFromTable(CIMData.CIMTables[CIMTags.PnPEntityKey], CIMTags.Win32_PnPEntity);
+            string pnpDeviceID = (string)GetProperty(DeviceTags.PNPDeviceID);
+            IList<ManagementObject> updateTable = cimTables.GetManagementObjectDataFromTable(CIMData.CIMTables[CIMTags.PnPEntityKey], CIMTags.Win32_PnPEntity);
             while (!complete && counter < updateTable.Count)
             {
                 // Entries are matched by PNPDeviceID, case-insensitive. Only the first match
                 // updates the device.
-                if (updateDUID.ToLower() == ((string)updateTable[counter].GetPropertyValue(DeviceTags.PNPDeviceID)).ToLower())
+                if (pnpDeviceID.ToLower() == ((string)updateTable[counter].GetPropertyValue(DeviceTags.PNPDeviceID)).ToLower())
                 {
                     complete = true;
                     ItemProperties holdingIP = new ItemProperties(updateTable[counter]);
@@ -2025,12 +2023,12 @@ namespace IXVEVO.Vision.HW.Devices
                     HardwareIDs = holdingIP.GetItemByName(DeviceTags.HardwareID).ValueArray;
                     DeviceProperties.SetPropertyValueByName(DeviceTags.ProblemCode, holdingIP.GetItemByName(DeviceTags.ProblemCode));
                     Status = holdingIP.GetItemByName(DeviceTags.Status).Value;
-                    string prevMessage = holdingIP.GetItemByName(DeviceTags.ErrorDescription).Value;
+                    string tableErrorDescription = holdingIP.GetItemByName(DeviceTags.ErrorDescription).Value;
                     // An existing ErrorDescription is kept unless the table gives a real value,
                     // that is, one that is neither empty nor NotFound.
-                    if (prevMessage != InformationalMessage.NotFound && prevMessage != string.Empty)
+                    if (tableErrorDescription != InformationalMessage.NotFound && tableErrorDescription != string.Empty)
                     {
-                        ErrorDescription = prevMessage;
+                        ErrorDescription = tableErrorDescription;
                     }
                 }
                 counter++;
