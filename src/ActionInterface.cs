@@ -146,7 +146,7 @@ public class ActionInterface
                     data.type = typeof(Object);
                     // This check is true only when the value is null, because every non-null
                     // reference is an Object.
-                    if ((Object)data.data is not Object )
+                    if (data.data is not Object)
                     {
                         ret_val.Severity = LogSeverity.Error;
                         rc = FailureReturnCode;
@@ -159,7 +159,7 @@ public class ActionInterface
                     ret_val.Component = DeviceCommands.DeviceInstanceIDPath;
                     data.data = inComingObj.GetDeviceInstanceIDPathRegistryValue((string)inComingData);
                     data.type = typeof(Object);
-                    if ((Object)data.data is not Object )
+                    if (data.data is not Object)
                     {
                         ret_val.Severity = LogSeverity.Error;
                         rc = FailureReturnCode;
@@ -174,7 +174,7 @@ public class ActionInterface
                     // The payload type is recorded so that a consumer can cast data.data back to a
                     // PropertyItem.
                     data.type = typeof(IXVEVO.Vision.Models.CDX.PropertyItem);
-                    if ((Object)data.data is not Object )
+                    if (data.data is not Object)
                     {
                         ret_val.Severity = LogSeverity.Error;
                         rc = FailureReturnCode;
@@ -187,7 +187,7 @@ public class ActionInterface
                     ret_val.Component = DeviceCommands.GetDictionary;
                     data.data = inComingObj.ReturnDataAsDictionary();
                     data.type = typeof(System.Collections.Generic.IDictionary<string, string>);
-                    if ((Object)data.data is not Object )
+                    if (data.data is not Object)
                     {
                         ret_val.Severity = LogSeverity.Error;
                         rc = FailureReturnCode;
@@ -209,20 +209,20 @@ public class ActionInterface
                     }
                     else if (inComingData.GetType() == typeof(System.Collections.Generic.List<object>))
                     {
-                        System.Collections.Generic.List<object> keep = (System.Collections.Generic.List<object>)inComingData;
-                        notify_data = new string[keep.Count];
-                        for (int notify_i = 0; notify_i < keep.Count; notify_i++)
+                        System.Collections.Generic.List<object> inComingList = (System.Collections.Generic.List<object>)inComingData;
+                        notify_data = new string[inComingList.Count];
+                        for (int notify_i = 0; notify_i < inComingList.Count; notify_i++)
                         {
                             // Null list entries become empty strings, so positions are kept and
                             // later fields stay in place.
-                            notify_data[notify_i] = keep[notify_i] == null ? string.Empty : keep[notify_i].ToString();
+                            notify_data[notify_i] = inComingList[notify_i] == null ? string.Empty : inComingList[notify_i].ToString();
                         }
                     }
                     else if (inComingData.GetType() == typeof(string))
                     {
                         // The string "dev|desc|msg|extra" becomes four fields: target,
                         // description, message and the fourth argument.
-                        notify_data = ((string)inComingData).Split('|');
+                        notify_data = ((string)inComingData).Split(DevConstants.PARAMETER_DELIMITER);
                     }
                     ret_val.LogMessage = IXVEVO.Vision.Models.DNA.ServiceDebugger.CampaignFailureText;
                     ret_val.TimeStamp = System.DateTime.Now.ToString();
@@ -298,16 +298,16 @@ public class ActionInterface
                     }
                     else if (inComingData.GetType() == typeof(System.Collections.Generic.List<object>))
                     {
-                        System.Collections.Generic.List<object> keep = (System.Collections.Generic.List<object>)inComingData;
-                        set_data = new string[keep.Count];
-                        for (int set_i = 0; set_i < keep.Count; set_i++)
+                        System.Collections.Generic.List<object> inComingList = (System.Collections.Generic.List<object>)inComingData;
+                        set_data = new string[inComingList.Count];
+                        for (int set_i = 0; set_i < inComingList.Count; set_i++)
                         {
-                            set_data[set_i] = keep[set_i] == null ? IXVEVO.Vision.Models.DNA.ConstantValue.DEFUALT_VALUE_STRING : keep[set_i].ToString();
+                            set_data[set_i] = inComingList[set_i] == null ? IXVEVO.Vision.Models.DNA.ConstantValue.DEFUALT_VALUE_STRING : inComingList[set_i].ToString();
                         }
                     }
                     else if (inComingData.GetType() == typeof(string))
                     {
-                        set_data = ((string)inComingData).Split('|');
+                        set_data = ((string)inComingData).Split(DevConstants.PARAMETER_DELIMITER);
                     }
                     // The entry starts as a failure and becomes a success only once a name and a
                     // value are both present.

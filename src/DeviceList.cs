@@ -1,4 +1,5 @@
 using IXVEVO.Vision.HW.SetupDI;
+using IXVEVO.Vision.Models.DNA;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -190,7 +191,7 @@ public class DeviceList : IDeviceList, IEnumerable
         // A -1 from the search is turned into null here, so callers get either a device or null
         // and never an index.
         int index = this.FindIndexByDeviceInstanceID(deviceInstanceID);
-        if (index != -1)
+        if (index != Constants.Invalid)
         {
             ret_val = this.deviceArray[index];
         }
@@ -214,12 +215,12 @@ public class DeviceList : IDeviceList, IEnumerable
         {
             // Both sides are lower-cased, so "PCI\\VEN_1" and "pci\\ven_1" match. The scan stops
             // at the first hit, so with duplicates the lowest index wins.
-            string lowerCasedList = deviceInstanceID.ToLower();
+            string lowerCasedDeviceInstanceID = deviceInstanceID.ToLower();
             while (!found && (ret_val < this.deviceArray.Count))
             {
                 // A device whose DeviceInstanceID is null throws here, because ToLower is called
                 // on it.
-                if (lowerCasedList == this.deviceArray[ret_val].DeviceInstanceID.ToLower())
+                if (lowerCasedDeviceInstanceID == this.deviceArray[ret_val].DeviceInstanceID.ToLower())
                 {
                     found = true;
                 }
@@ -234,7 +235,7 @@ public class DeviceList : IDeviceList, IEnumerable
         // be reset to -1.
         if (!found)
         {
-            ret_val = -1;
+            ret_val = Constants.Invalid;
         }
 
         return ret_val;
@@ -250,7 +251,7 @@ public class DeviceList : IDeviceList, IEnumerable
         IListDevice? ret_val = null;
 
         int index = this.FindIndexByDUID(duid);
-        if (index != -1)
+        if (index != Constants.Invalid)
         {
             ret_val = this.deviceArray[index];
         }
@@ -290,7 +291,7 @@ public class DeviceList : IDeviceList, IEnumerable
 
         if (!found)
         {
-            ret_val = -1;
+            ret_val = Constants.Invalid;
         }
 
         return ret_val;
@@ -305,7 +306,7 @@ public class DeviceList : IDeviceList, IEnumerable
     {
         IListDevice? ret_val = null;
         int index = this.FindFirstIndexByDeviceID(deviceID);
-        if (index != -1)
+        if (index != Constants.Invalid)
         {
             ret_val = this.deviceArray[index];
         }
@@ -352,7 +353,7 @@ public class DeviceList : IDeviceList, IEnumerable
 
         if (!found)
         {
-            ret_val = -1;
+            ret_val = Constants.Invalid;
         }
 
         return ret_val;
@@ -368,7 +369,7 @@ public class DeviceList : IDeviceList, IEnumerable
     {
         IListDevice? ret_val = null;
         int index = this.FindFirstIndexByDeviceIDAndDeviceInstanceID(deviceID, deviceInstanceID);
-        if (index != -1)
+        if (index != Constants.Invalid)
         {
             ret_val = this.deviceArray[index];
         }
@@ -402,7 +403,7 @@ public class DeviceList : IDeviceList, IEnumerable
 
         if (!found)
         {
-            ret_val = -1;
+            ret_val = Constants.Invalid;
         }
 
         return ret_val;
