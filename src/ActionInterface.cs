@@ -257,16 +257,14 @@ public class ActionInterface
                                 case 3:
                                     {
                                         // When a message field is present, it is copied into the
-                                        // log entry at debug severity. The success text written
-                                        // after the switch then overwrites it.
-                                        ret_val.Severity = LogSeverity.Debug;
+                                        // log entry. The success text written after the switch
+                                        // then overwrites it.
                                         ret_val.LogMessage = notify_data[2];
                                         inComingObj.SendNotification(sendDevice, description, notify_data[2], null);
                                         break;
                                     }
                                 default:
                                     {
-                                        ret_val.Severity = LogSeverity.Debug;
                                         ret_val.LogMessage = notify_data[2];
                                         inComingObj.SendNotification(sendDevice, description, notify_data[2], notify_data[3]);
                                         break;
